@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net;
 using cyravik.Contract.Operations.AuthenticationModule;
@@ -40,6 +41,22 @@ namespace Server.Tests
             {
                 var ex = Assert.Throws<WebServiceException>(() => client.Send<GetTreeResponse>(new GetTree { Root = 1 }));
                 Assert.Equal(401, ex.StatusCode);
+            }
+        }
+
+        /// <summary>A request that fails outside a service, before anything set its status, is answered as a server error.</summary>
+        [Fact]
+        public void RequestFailingOutsideAServiceGetsAServerError()
+        {
+            HostContext.AppHost.RawHandlers["/failing"] = (req, res) => throw new InvalidOperationException("failed");
+            try
+            {
+                var ex = Assert.Throws<WebException>(() => WebRequest.Create(_host.BaseUrl + "/failing").GetResponse().Dispose());
+                Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)ex.Response).StatusCode);
+            }
+            finally
+            {
+                HostContext.AppHost.RawHandlers.Remove("/failing");
             }
         }
     }

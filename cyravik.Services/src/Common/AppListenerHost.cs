@@ -191,6 +191,11 @@ namespace cyravik.Services.Common
                         res.StatusCode = (int) error.StatusCode;
                         res.StatusDescription = error.StatusDescription ?? error.StatusCode.ToString();
                     }
+                    //any other error turns a response still at the default status into a server error
+                    else if (res.StatusCode == (int) HttpStatusCode.OK)
+                    {
+                        res.StatusCode = (int) HttpStatusCode.InternalServerError;
+                    }
 
                     var errorType = "UKNOWN ERROR TYPE";
                     try
