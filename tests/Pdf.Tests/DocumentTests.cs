@@ -369,6 +369,23 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void LoadedRectilinearMeasureKeepsItsNumberFormats()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRectilinearMeasure measure = new PdfRectilinearMeasure { X = new PdfNumberFormatCollection(), Distance = new PdfNumberFormatCollection(), Area = new PdfNumberFormatCollection() };
+            PdfCosArray viewports = new PdfCosArray();
+            viewports.Add(new PdfViewport { Name = "Plan", Measure = measure }.ViewportDictionary);
+            document.Pages.Add().CosDictionary[PdfNames.VP] = viewports;
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfRectilinearMeasure loaded = (PdfRectilinearMeasure)new PdfFixedDocument(new MemoryStream(output.ToArray())).Pages[0].Viewports.Single().Measure;
+            Assert.NotNull(loaded.X);
+            Assert.NotNull(loaded.Distance);
+            Assert.Null(loaded.Y);
+        }
+
+        [Fact]
         public void WritesAttachmentMimeTypeEscapedOnce()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -62,6 +62,11 @@ namespace Mivoza.Pdf.Spatial
 			numberFormats = new PdfCosArray();
 		}
 
+		internal PdfNumberFormatCollection(PdfCosArray numberFormats)
+		{
+			this.numberFormats = numberFormats;
+		}
+
 		internal PdfCosArray DisconnectSelection
 		{
 			get { return numberFormats; }

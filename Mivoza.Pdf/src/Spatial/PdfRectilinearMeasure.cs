@@ -11,8 +11,8 @@ namespace Mivoza.Pdf.Spatial
 	public class PdfRectilinearMeasure : PdfMeasure
 	{
 		/// <summary>
-		/// These wrappers are only set by the property setters, so after loading from an existing
-		/// dictionary they stay null even if the dictionary has the matching entries.
+		/// These wrappers are built from the loaded dictionary's entries and replaced by the
+		/// property setters.
 		/// </summary>
 		private PdfNumberFormatCollection cosX;
 		private PdfNumberFormatCollection cosY;
@@ -32,6 +32,18 @@ namespace Mivoza.Pdf.Spatial
 		internal PdfRectilinearMeasure(PdfCosDictionary rectilinearMeasure)
 		{
 			cosMeasure = rectilinearMeasure;
+			cosX = NumberFormats(PdfNames.X);
+			cosY = NumberFormats(PdfNames.Y);
+			cosD = NumberFormats(PdfNames.D);
+			cosA = NumberFormats(PdfNames.A);
+			cosT = NumberFormats(PdfNames.T);
+			cosS = NumberFormats(PdfNames.S);
+		}
+
+		private PdfNumberFormatCollection NumberFormats(PdfCosName key)
+		{
+			PdfCosArray numberFormats = cosMeasure[key] as PdfCosArray;
+			return numberFormats != null ? new PdfNumberFormatCollection(numberFormats) : null;
 		}
 
 		/// <summary>
