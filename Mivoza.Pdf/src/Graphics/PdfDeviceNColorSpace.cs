@@ -52,8 +52,8 @@ namespace Mivoza.Pdf.Graphics
             this.strokeOperator = "SCN";
             this.fillOperator = "scn";
 
-            // The cache maps a single tint value to its RGB bytes and lives as long as this colour
-            // space.
+            // The cache maps a single tint value to its RGB bytes until the tint transform or the
+            // alternate space is replaced.
             m_cache = new Dictionary<double, byte[]>();
         }
 
@@ -107,6 +107,7 @@ namespace Mivoza.Pdf.Graphics
                 // Null is rejected because conversion always calls the tint transform.
                 if (value == null) { throw new ArgumentNullException("TintTransform", "TintTransform cannot be null"); }
                 m_tintTransform = value;
+                m_cache.Clear();
                 // Item 3 of the COS array is kept in step with the field so the written document
                 // matches.
                 Array[3] = m_tintTransform.FunctionDictionary;
@@ -137,6 +138,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (value == null) { throw new ArgumentNullException("AlternateColorSpace", "AlternateColorSpace cannot be null"); }
                 m_colorspace = value;
+                m_cache.Clear();
                 // Item 2 is replaced so the document's alternate space follows the field.
                 this.Array[2] = m_colorspace.ViewAssistant;
             }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
         private PdfColorSpace alternateColorSpace;
         /// <summary>
         /// Maps a tint value to its computed RGB bytes so the tint function is evaluated once per
-        /// distinct tint.
+        /// distinct tint, until the tint function or the alternate space is replaced.
         /// </summary>
         private Dictionary<double, byte[]> convertedColorCache;
 
@@ -82,6 +82,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 tintTransform = value;
+                convertedColorCache.Clear();
                 // The array slot is updated along with the field so the stored content matches.
                 Content[3] = tintTransform.FunctionDictionary;
             }
@@ -124,6 +125,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 alternateColorSpace = value;
+                convertedColorCache.Clear();
                 Content[2] = alternateColorSpace.ViewAssistant;
             }
         }
