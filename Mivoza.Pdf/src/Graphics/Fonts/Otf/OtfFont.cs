@@ -706,12 +706,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
             while ((glyphFlag & 0x00000020) != 0);
 
-            // Render composite glyph.
-            double a = 1, b = 0, c = 0, d = 1;
-            double e = 0, f = 0;
-
+            // Render composite glyph; each component starts from the identity transform.
             for (int i = 0; i < list.Count; i++)
             {
+                double a = 1, b = 0, c = 0, d = 1;
+                double e = 0, f = 0;
                 cur = list[i];
 
                 if ((cur.Flags & 0x00000002) == 0x00000002)
