@@ -78,6 +78,29 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// The part that SplitByBox returns reports the heights of the paragraphs its lines come from.
+        /// </summary>
+        [Fact]
+        public void SplitPartGivesParagraphHeights()
+        {
+            PdfFormattedContent content = new PdfFormattedContent("Workflow log");
+            PdfFormattedContent part = content.SplitByBox(300, 100);
+            Assert.Equal(new[] { part.Height }, part.ParagraphHeights);
+        }
+
+        /// <summary>
+        /// Joining the rest of a split paragraph keeps a word made of two styled blocks whole.
+        /// </summary>
+        [Fact]
+        public void SplitWithParagraphUpdateKeepsStyledWordWhole()
+        {
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(new PdfFormattedParagraph(new PdfFormattedTextBlock("Workflow log wo"), new PdfFormattedTextBlock("rd", new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10))));
+            content.SplitByBox(60, 12, true);
+            Assert.Equal("log word ", content.Paragraphs[0].ToString());
+        }
+
+        /// <summary>
         /// An annotation taller than a page, in a table cell, is moved on once and then placed.
         /// </summary>
         [Fact]

@@ -263,7 +263,18 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					throw new InvalidOperationException("The ParagraphHeights property can be read after the Wrap method has been called with a specific width.");
 				} // End of if
 
-				double[] heights = new double[m_paragraphs.Count];
+				// Content returned by SplitByBox has lines but no paragraphs, so the lines' paragraph
+				// starts are counted as well.
+				int count = 0;
+				for (int i = 0; i < m_lines.Count; ++i)
+				{
+					if (m_lines[i].IsFirstLine || i == 0)
+					{
+						++count;
+					} // End of if
+				} // End of for
+
+				double[] heights = new double[Math.Max(m_paragraphs.Count, count)];
 				int idx = -1;
 
 				for (int i = 0; i < m_lines.Count; ++i)
@@ -466,9 +477,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					PdfFormattedTextBlock tb = m_lines[i].Blocks[j] as PdfFormattedTextBlock;
 					if (tb != null)
 					{
-						// A trailing space is added so that words from adjacent lines do not run
-						// together after the lines are joined.
-						if (!tb.Text.EndsWith(" "))
+						// A trailing space is added to the line's last block so that words from
+						// adjacent lines do not run together after the lines are joined.
+						if (j == m_lines[i].Blocks.Count - 1 && !tb.Text.EndsWith(" "))
 						{
 							tb.Text = tb.Text + " ";
 						} // End of if
