@@ -258,6 +258,95 @@ namespace Pdf.Tests
             Assert.Equal(new byte[] { 0x36, 0x36, 0xFF, 0x00 }, System.Linq.Enumerable.Take(images[1], 4));
         }
 
+        /// <summary>
+        /// A loaded page with the given content appended and the given form as /Fm9 in its resources.
+        /// </summary>
+        private static PdfPage LoadedPageWithContent(string content, Mivoza.Pdf.Core.Cos.PdfCosStream form)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawString("Title", new PdfStandardFont(PdfStandardFontFace.Helvetica, 18), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 400);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            PdfPage page = new PdfFixedDocument(new MemoryStream(output.ToArray())).Pages[0];
+            Mivoza.Pdf.Core.Cos.PdfCosStream stream = new Mivoza.Pdf.Core.Cos.PdfCosStream();
+            stream.InternalStream = new PdfBlockStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(content)));
+            (page.CosDictionary[PdfNames.Contents] as Mivoza.Pdf.Core.Cos.PdfCosArray).Add(stream);
+            if (form != null)
+            {
+                form[PdfNames.Subtype] = PdfNames.Form;
+                form[PdfNames.BBox] = new Mivoza.Pdf.Core.Cos.PdfCosArray(0, 0, 612, 792);
+                Mivoza.Pdf.Core.Cos.PdfCosDictionary xObjects = new Mivoza.Pdf.Core.Cos.PdfCosDictionary();
+                xObjects["/Fm9"] = form;
+                (page.CosDictionary[PdfNames.Resources] as Mivoza.Pdf.Core.Cos.PdfCosDictionary)[PdfNames.XObject] = xObjects;
+            }
+            return page;
+        }
+
+        private static PdfPathVisualObject LastPath(PdfPage page)
+        {
+            PdfVisualObjectCollection objects = new PdfContentExtractor(page).ExtractVisualObjects(false);
+            return System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<PdfPathVisualObject>(objects));
+        }
+
+        [Fact]
+        public void CloseFillStrokeEvenOddFillsEvenOdd()
+        {
+            PdfPage page = LoadedPageWithContent("100 100 m 200 100 l 200 200 l b*\n", null);
+            Assert.Equal(PdfFillMode.EvenOdd, LastPath(page).FillMode);
+        }
+
+        [Fact]
+        public void FormKeepsInheritedMarkedContentIdAfterItsOwnSection()
+        {
+            Mivoza.Pdf.Core.Cos.PdfCosStream form = new Mivoza.Pdf.Core.Cos.PdfCosStream();
+            form.InternalStream = new PdfBlockStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("/Span BMC EMC 0 0 10 10 re f\n")));
+            PdfPage page = LoadedPageWithContent("/P <</MCID 3>> BDC /Fm9 Do EMC\n", form);
+            Assert.Equal(3, LastPath(page).ResourceKey);
+        }
+
+        /// <summary>
+        /// Page content and a form whose Flate data carry a PNG predictor are written back as plain
+        /// Flate data that decodes to their content.
+        /// </summary>
+        [Fact]
+        public void RedactedStreamsWithPredictorDecode()
+        {
+            Mivoza.Pdf.Core.Cos.PdfCosStream form = PredictedStream("0 0 m 10 10 l S\n");
+            PdfPage page = LoadedPageWithContent("", form);
+            Mivoza.Pdf.Core.Cos.PdfCosStream content = PredictedStream("  q /Fm9 Do Q  \n");
+            page.CosDictionary[PdfNames.Contents] = content;
+
+            PdfContentRedactor redactor = new PdfContentRedactor(page);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(500, 100, 50, 50));
+            redactor.ApplyRedaction();
+            Assert.Contains("0 0 m 10 10 l S", System.Text.Encoding.ASCII.GetString(form.Stream));
+            Assert.Contains("/Fm9 Do", System.Text.Encoding.ASCII.GetString(content.Stream));
+        }
+
+        /// <summary>
+        /// A Flate stream of one 16-byte row with PNG filter type 0 (None) and its predictor parameters.
+        /// </summary>
+        private static Mivoza.Pdf.Core.Cos.PdfCosStream PredictedStream(string row)
+        {
+            byte[] filtered = System.Text.Encoding.ASCII.GetBytes("\0" + row);
+            MemoryStream deflated = new MemoryStream();
+            using (System.IO.Compression.DeflateStream deflate = new System.IO.Compression.DeflateStream(deflated, System.IO.Compression.CompressionMode.Compress, true))
+            {
+                deflate.Write(filtered, 0, filtered.Length);
+            }
+            Mivoza.Pdf.Core.Cos.PdfCosDictionary parms = new Mivoza.Pdf.Core.Cos.PdfCosDictionary();
+            parms[PdfNames.Predictor] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(12);
+            parms[PdfNames.Columns] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(16);
+            Mivoza.Pdf.Core.Cos.PdfCosStream stream = new Mivoza.Pdf.Core.Cos.PdfCosStream();
+            stream[PdfNames.Filter] = PdfNames.FlateDecode;
+            stream[PdfNames.DecodeParms] = parms;
+            stream.InternalStream = new PdfBlockStream(new MemoryStream(deflated.ToArray()));
+            Assert.Equal(row, System.Text.Encoding.ASCII.GetString(stream.Stream));
+            return stream;
+        }
+
         [Fact]
         public void ExtractedImageCornersFollowPlacement()
         {

@@ -177,6 +177,34 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// Two pictures of the same size, colour space and stream length but with other bytes stay
+        /// apart when the images of a document are deduplicated.
+        /// </summary>
+        [Fact]
+        public void DeduplicationKeepsDifferentImagesOfSameSize()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfCosStream[] images = new PdfCosStream[2];
+            for (int i = 0; i < 2; i++)
+            {
+                images[i] = new PdfCosStream();
+                images[i][PdfNames.Subtype] = PdfNames.Image;
+                images[i][PdfNames.Width] = new PdfCosNumber(2);
+                images[i][PdfNames.Height] = new PdfCosNumber(1);
+                images[i][PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+                images[i][PdfNames.ColorSpace] = PdfNames.DeviceGray;
+                images[i][PdfNames.Length] = new PdfCosNumber(2);
+                images[i].InternalStream = new PdfBlockStream(new MemoryStream(new byte[] { (byte)(255 * i), (byte)(255 * i) }));
+                PdfCosDictionary xObjects = new PdfCosDictionary();
+                xObjects["/Im0"] = images[i];
+                (document.Pages.Add().CosDictionary[PdfNames.Resources] as PdfCosDictionary)[PdfNames.XObject] = xObjects;
+            }
+
+            ImageDeduplicator.Deduplicate(document);
+            Assert.Same(images[1], ((document.Pages[1].CosDictionary[PdfNames.Resources] as PdfCosDictionary)[PdfNames.XObject] as PdfCosDictionary)["/Im0"]);
+        }
+
+        /// <summary>
         /// Signature data is DER: object identifiers and integers encode as in X.690.
         /// </summary>
         [Fact]

@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			// Only the declared Length of the stream is compared, not the encoded bytes
+			// The declared Length of the stream is compared first, then the encoded bytes
 			// themselves.
 			int firstLength = firstImage.GetKeyValueAsInt(PdfNames.Length, 0);
 			int secondLength = secondImage.GetKeyValueAsInt(PdfNames.Length, 0);
@@ -184,7 +184,10 @@ namespace Mivoza.Pdf.NetStandard
 				return false;
 			}
 
-			return true;
+			byte[] firstData = firstImage.InternalStream != null ? firstImage.InternalStream.ToArray() : new byte[0];
+			byte[] secondData = secondImage.InternalStream != null ? secondImage.InternalStream.ToArray() : new byte[0];
+
+			return firstData.Length == secondData.Length && PdfSyntaxHelper.BytesEqual(firstData, 0, secondData, 0, firstData.Length);
 		}
 
 

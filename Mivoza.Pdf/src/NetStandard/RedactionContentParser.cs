@@ -678,6 +678,7 @@ namespace Mivoza.Pdf.NetStandard {
             t.SplitOptions.Position = 0;
 
             form[PdfNames.Filter] = PdfNames.FlateDecode;
+            form[PdfNames.DecodeParms] = null;
             form.InternalStream = PdfStreamFilters.Compress(t.SplitOptions);
         }
     }

@@ -49,7 +49,9 @@ namespace Mivoza.Pdf.NetStandard
 			textParser = new TextContentParser(initialState);
 			currentPath = new List<PdfPathItem>();
 			this.markedContentId = markedContentId;
-			markedContentDepth = 0;
+			// An inherited MCID counts as one open section, so the form's own balanced sections
+			// do not clear it.
+			markedContentDepth = markedContentId != -1 ? 1 : 0;
 			contentContainer = container;
 			optionalContentStack = new Stack<PdfOptionalContentGroup>();
 			// The starting group is pushed first, so items drawn outside any marked section take
@@ -837,7 +839,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
 			// Only B* and b* map to even-odd. For the closing variants, the enum value passed here
 			// decides the fill rule.
-			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
+			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillEvenOddStroke || op == PdfContentStreamOperatorType.CloseFillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			SetPen(state, pdfPathVisualObject);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{

@@ -281,7 +281,11 @@ namespace Mivoza.Pdf.Redaction
 							// An unfiltered stream is stored raw so it stays consistent with its
 							// dictionary, which names no filter.
 							if (contentStream[PdfNames.Filter] != null)
+							{
+								contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
+								contentStream[PdfNames.DecodeParms] = null;
 								contentStream.InternalStream = PdfStreamFilters.Compress(contentStreamParser.SplitOptions);
+							}
 							else
 								contentStream.InternalStream = contentStreamParser.SplitOptions;
 						}
