@@ -206,9 +206,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         } //if
       } while ((v1 & 0x20) != 0);
 
-      double vXScale01 = 1f, vXTSkewX01 = 0f, vXTSkewY01 = 0f, vYScale01 = 1f, vX01 = 0, vY01 = 0;
       for (int i = 0; i < glyphList.Count; i++)
       {
+        double vXScale01 = 1f, vXTSkewX01 = 0f, vXTSkewY01 = 0f, vYScale01 = 1f, vX01 = 0, vY01 = 0;
         glyphItem = glyphList[i];
 
         if ((glyphItem.Flags & 0x02) == 0x02)
