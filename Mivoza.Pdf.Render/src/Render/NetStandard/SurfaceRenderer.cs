@@ -290,12 +290,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             Mivoza.Pdf.Rendering.Core.BoundingBox clipBounds;
             if (stroke != null)
             {
-                // The horizontal scale of the matrix sets the line width scale. When it is near
-                // zero, as under a 90-degree rotation, the shear term is used instead.
-                double lineScale = this.currentMatrix.M11;
+                // The size of the horizontal scale of the matrix sets the line width scale. When it
+                // is near zero, as under a 90-degree rotation, the size of the shear term is used.
+                double lineScale = System.Math.Abs(this.currentMatrix.M11);
                 if (lineScale < 0.0001d)
                 {
-                    lineScale = this.currentMatrix.M12;
+                    lineScale = System.Math.Abs(this.currentMatrix.M12);
                 }
 
                 rasterizer.SearchForm(flattener, stroke, this.currentMatrix, lineScale, false, false);

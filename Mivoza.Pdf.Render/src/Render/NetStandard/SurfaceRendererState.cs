@@ -272,12 +272,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			if (stroke != null)
 			{
-				// If the horizontal scale is near zero, as with a 90-degree rotation, the shear
-				// term is used as the line width scale.
-				double lineScale = this.transform.M11;
+				// If the size of the horizontal scale is near zero, as with a 90-degree rotation,
+				// the size of the shear term is used as the line width scale.
+				double lineScale = Math.Abs(this.transform.M11);
 				if (lineScale < 0.0001)
 				{
-					lineScale = this.transform.M12;
+					lineScale = Math.Abs(this.transform.M12);
 				}
 				networkEditor.SearchForm(configLoader, stroke, this.transform, lineScale, false, false);
 			}
