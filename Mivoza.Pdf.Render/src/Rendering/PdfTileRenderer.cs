@@ -330,8 +330,9 @@ namespace Mivoza.Pdf.Rendering
             }
             displayItemResource = null;
             // The lock on the node stops two threads from scaling the same image at once. The lock
-            // on the cache makes the two inserts happen together.
+            // on the cache keeps every lookup, insert and clear of a shared cache together.
             lock (renderNode)
+            lock (this.renderingCache)
             {
               if (this.renderingCache.TryGetValue(renderNode, out displayItemResource) == false)
               {
@@ -365,6 +366,7 @@ namespace Mivoza.Pdf.Rendering
             // when images are turned off.
             displayItemResource = null;
             lock (renderNode)
+            lock (this.renderingCache)
             {
               if (this.renderingCache.TryGetValue(renderNode, out displayItemResource) == false)
               {
@@ -398,6 +400,7 @@ namespace Mivoza.Pdf.Rendering
             displayItemResource = null;
             displayItemResource_ClipImageMask1 = null;
             lock (renderNode)
+            lock (this.renderingCache)
             {
               if (this.renderingCache.TryGetValue(renderNode, out displayItemResource) == false)
               {
@@ -459,6 +462,7 @@ namespace Mivoza.Pdf.Rendering
             }
             displayItemResource = null;
             lock (renderNode)
+            lock (this.renderingCache)
             {
               if (this.renderingCache.TryGetValue(renderNode, out displayItemResource) == false)
               {
@@ -487,7 +491,8 @@ namespace Mivoza.Pdf.Rendering
             this.graphicRenderer.BeginPatternTile(renderNode, display_matrix);
             break;
           case PdfRenderCommand.EndPatternTile:
-            this.graphicRenderer.EndPatternTile(renderNode, this.renderingCache);
+            lock (this.renderingCache)
+              this.graphicRenderer.EndPatternTile(renderNode, this.renderingCache);
             break;
           case PdfRenderCommand.RenderPattern:
             this.graphicRenderer.RenderPattern(renderNode, display_matrix, this.renderingCache);
