@@ -96,9 +96,10 @@ namespace cyravik.Workflow.ScriptAction
                         return WorkflowActionResult.Success;
                     case "cs":
                         return CsCaller.CallScriptFromFile(sfinfo.FullName, Debug, WorkflowActionHost);
-                    // Files with any other extension are not run yet still report success.
+                    // Files with any other extension are not run; the catch below logs them and
+                    // reports failure.
                     default:
-                        return WorkflowActionResult.Success;
+                        throw new NotSupportedException("Only py and cs script files can be run.");
                 }
 
                 
