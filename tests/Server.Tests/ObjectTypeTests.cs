@@ -136,6 +136,26 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>An imported extended rule of a listed group with a right on a type the import does not list is not imported, not even on the target type of that id; the rest is written.</summary>
+        [Fact]
+        public void ImportSkipsAnExtendedRuleOnAnUnlistedType()
+        {
+            int typeId = TestTypes.Create(_host, "Unlisted rule type", "C");
+            string named = "Rule on an unlisted type " + Guid.NewGuid().ToString("N");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = session, FilterByRegisteredSystemIds = new List<int> { 1 }, FilterByObjectTypeIds = new List<int> { typeId } }).ServerCustomization;
+                customization.ObjecttypeList.Single(t => t.Objecttypeid == typeId).Displayname = "Unlisted again";
+                customization.ReferencedUsersList = new List<dtoObjectsBase> { new dtoObjectsBase { Objectid = 3, Objecttype = (int)dvObjectType.Group, Name = (string)_host.Scalar("select name from dwadmin.objects where objectid = 3") } };
+                customization.ExtendedRules = new List<dvExtendedRule> { new dvExtendedRule { RuleElement = new dtoConstr { Constraintname = named, Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Name", Operator = "=", Values = new List<string> { named } } }, UserOrGroup = 3, ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = 1 } } } };
+
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
+                Assert.Equal("Unlisted again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
+                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.constr where constraintname = @p0", named));
+            }
+        }
+
         /// <summary>A server setting is written and read back; the licensed user limit cannot be written.</summary>
         [Fact]
         public void ServerSettingIsWrittenAndRead()

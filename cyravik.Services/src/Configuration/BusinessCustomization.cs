@@ -1348,7 +1348,7 @@ namespace cyravik.Services.Configuration
                                     foreach (dvExtendedRuleObjectTypeAccessRight otRight in rule.ObjectTypeAccessRightList)
                                     {
                                         //find objecttype-Id, object may not exist in dest system perhaps the object is okay for filter, but the dest system may miss the class
-                                        int objType = sourceAndDestObjectTypeIds[otRight.ObjectType];
+                                        sourceAndDestObjectTypeIds.TryGetValue(otRight.ObjectType, out int objType);
                                         if (objType > 0)
                                         {
                                             otRight.ObjectType = objType;
@@ -1356,6 +1356,9 @@ namespace cyravik.Services.Configuration
                                         else
                                         {
                                             aku.ErrorFormat("SetSystemCustomization: unkown objecttype for constraint {0} of extended rule with id {1}. Cannot import this record.", rule.RuleElement.Constraintname,rule.RuleElement.Constrid);
+                                            // Type 0 makes the save below refuse the rule, so no right lands
+                                            // on a target type that only shares the source id.
+                                            otRight.ObjectType = 0;
                                         }
                                     }
 
@@ -1822,6 +1825,13 @@ namespace cyravik.Services.Configuration
                 {
                     ret = false;
                 }
+            }
+
+            // A start group or user above 0 must map to a nonzero target id as well, or the whole
+            // registration is rejected.
+            if (ret && ((wfmReg.Startbygroup > 0 && (!userDict.ContainsKey(wfmReg.Startbygroup) || userDict[wfmReg.Startbygroup] == 0)) || (wfmReg.Startbyuser > 0 && (!userDict.ContainsKey(wfmReg.Startbyuser) || userDict[wfmReg.Startbyuser] == 0))))
+            {
+                ret = false;
             }
 
             return ret;
