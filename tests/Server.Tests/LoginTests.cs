@@ -86,6 +86,18 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>An IPv4 subnet with a prefix above 32 is refused as a module's allowed networks.</summary>
+        [Fact]
+        public void SubnetWithAPrefixAbove32IsRefused()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<Admin_SetAuthenticationModuleResponse>(new Admin_SetAuthenticationModule { SessionGuid = session, AuthenticationModuleConfiguration = new dtoAuthenticationmoduleconfiguration { Systemreference = 1, Authenticationmoduleclass = "cyravik.AuthenticationModule.Windows", Authenticationmodulename = "Windows /33", Isactive = 0, Position = 9, Allowednetworks = "192.168.1.0/33" }, ConfigurationPropertyList = new List<AuthenticationModuleConfigurationValue>() }));
+                Assert.Equal("InvalidDataFormatException", refused.ErrorCode);
+            }
+        }
+
         /// <summary>cyravik.Server.exe, started as the README says, stops at the product licence check.</summary>
         [Fact]
         public void ProgramStopsAtTheLicenceCheck()

@@ -145,6 +145,11 @@ namespace cyravik.Services.Helper
                 throw new NotSupportedException("A Subnetmask should not be less than 0.");
             }
 
+            if (prefixLength > network.GetAddressBytes().Length * 8)
+            {
+                throw new NotSupportedException("A Subnetmask should not be longer than the address.");
+            }
+
             if (network.AddressFamily == AddressFamily.InterNetwork)
             {
                 // IPv4
