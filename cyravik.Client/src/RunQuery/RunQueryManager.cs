@@ -410,11 +410,12 @@ namespace cyravik.Client.RunQuery
                                                 {
                                                     _desktopConnector.Browser.GetMainFrame().ExecuteJavaScriptAsync(String.Format("cyravik.logic.DesktopConnector.logout();"));
                                                     //Logout-Router: Warten bis Connected wird
-                                                    while (_desktopConnector.IsLoggedIn)
+                                                    DateTime logoutWaitEnd = DateTime.Now.AddSeconds(30);
+                                                    while (_desktopConnector.IsLoggedIn && DateTime.Now < logoutWaitEnd)
                                                     {
                                                         Thread.Sleep(200);
                                                     }
-                                                    while (!_desktopConnector.Connected)
+                                                    while (!_desktopConnector.Connected && DateTime.Now < logoutWaitEnd)
                                                     {
                                                         Thread.Sleep(200);
                                                     }
