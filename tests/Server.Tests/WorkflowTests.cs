@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
@@ -351,6 +352,17 @@ namespace Server.Tests
             Assert.Equal("from C#", WorkflowValue(workflowId, "GREETING", "itemvaluestring"));
         }
 
+        /// <summary>018: a script file of another extension than py or cs is not run and fails its task.</summary>
+        [Fact]
+        public void ScriptActionFailsOnAFileOfAnotherExtension()
+        {
+            string file = System.IO.Path.Combine(_host.BaseFolder, Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(file, "x = 1\n");
+            int workflowId = RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.ScriptAction", S("ScriptFile", file)));
+
+            Assert.Contains(Log(workflowId), l => l.Logentrytype == (int)dvTaskLogEntryType.Error && l.Logmessage.Contains(System.IO.Path.GetFileName(file)));
+        }
+
         /// <summary>026: a process is started on the server.</summary>
         [Fact]
         public void RunTaskActionStartsAProcess()
@@ -368,6 +380,33 @@ namespace Server.Tests
             int workflowId = RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.RunTaskAction", S("ProcessFilename", "/nonexistent/program")));
 
             Assert.Contains(Log(workflowId), l => l.Logentrytype == (int)dvTaskLogEntryType.Error && l.Logmessage.Contains("/nonexistent/program"));
+        }
+
+        /// <summary>An imported registration whose start user the import does not list, or lists without a match on the target, is not imported; the model is.</summary>
+        [Fact]
+        public void ImportSkipsARegistrationOfAnUnmappedUser()
+        {
+            string name = "WF_" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            using (var client = _host.Client())
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization
+                {
+                    SessionGuid = _session,
+                    SystemReferenceId = 1,
+                    ServerCustomization = new dtoServerCustomization
+                    {
+                        ReferencedUsersList = new List<dtoObjectsBase> { new dtoObjectsBase { Objectid = int.MaxValue - 1, Objecttype = 1, Name = "Nobody " + name } },
+                        WorkflowModel = new List<dtoServerCustomizationWorkflows> { new dtoServerCustomizationWorkflows { WorkflowModel = new dtoWorkflowmodel { Workflowmodelid = int.MaxValue, Name = name, Displayname = name, Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowTemplate = new WorkflowTemplate { TaskTemplates = new List<TaskTemplate> { Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null) } } } },
+                        WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration>
+                        {
+                            new dtoWorkflowmodelregistration { Workflowmodel = int.MaxValue, Startbyuser = int.MaxValue, Startbyrole = "*", Registrationtype = dvWorkflowRegistrationType.Start },
+                            new dtoWorkflowmodelregistration { Workflowmodel = int.MaxValue, Startbyuser = int.MaxValue - 1, Startbyrole = "*", Registrationtype = dvWorkflowRegistrationType.Start }
+                        }
+                    }
+                });
+
+            object model = _host.Scalar("select workflowmodelid from dwadmin.workflowmodel where name = @p0", name);
+            Assert.NotNull(model);
+            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration where workflowmodel = @p0", model));
         }
 
         /// <summary>012: a second workflow is started on the same object.</summary>
