@@ -70,12 +70,12 @@ namespace Mivoza.Pdf.NetStandard
 			XmlName maskAttName = new XmlName("mask");
 			// The referencing node's mask and transform are copied onto the found node in place,
 			// so the found node keeps them for every later user.
-			if (node.Attributes.ContainsKey(maskAttName))
+			if (gradientNode != null && node.Attributes.ContainsKey(maskAttName))
 			{
 				gradientNode.Attributes[maskAttName] = node.Attributes[maskAttName];
 			}
 			XmlName transformAttName = new XmlName("transform");
-			if (node.Attributes.ContainsKey(transformAttName))
+			if (gradientNode != null && node.Attributes.ContainsKey(transformAttName))
 			{
 				gradientNode.Attributes[transformAttName] = node.Attributes[transformAttName];
 			}
@@ -351,8 +351,8 @@ namespace Mivoza.Pdf.NetStandard
 			XmlNode gradientNode = null;
 
 			XmlName idAttName = new XmlName("id");
-			string href = null;
-			if (node.Attributes.TryGetValue(attributeName, out href))
+			string href = GetStyleValue(node, attributeName);
+			if (href.Length > 0)
 			{
 				if (href.StartsWith("url("))
 				{
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				domain.Add(offset);
 
-				PdfColor color = GetColor(stopNode, new XmlName("stop-color"), PdfRgbColor.Black);
+				PdfColor color = ParseColor(GetStyleValue(stopNode, new XmlName("stop-color")), PdfRgbColor.Black);
 				colors.Add(color);
 			}
 
@@ -685,9 +685,9 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				List<double> dashList = new List<double>(8);
 
-				// Only commas separate the dash values. Entries that fail to parse are dropped,
+				// Commas and spaces separate the dash values. Entries that fail to parse are dropped,
 				// not turned into zero.
-				var dashValuesStr = strokeDashArrayStr.Split(new char[] { ',' });
+				var dashValuesStr = strokeDashArrayStr.Split(new char[] { ',', ' ' });
 				{
 					double value = 0;
 					for (int i = 0; i < dashValuesStr.Length; ++i)
