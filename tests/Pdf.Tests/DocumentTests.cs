@@ -424,6 +424,24 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A saved rich media activation that names a configuration reads it back when loaded.
+        /// </summary>
+        [Fact]
+        public void LoadedRichMediaActivationReadsItsConfiguration()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRichMediaAnnotation annotation = new PdfRichMediaAnnotation();
+            document.Pages.Add().Annotations.Add(annotation);
+            PdfRichMediaConfiguration video = new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.Video };
+            annotation.RichMediaContent.Configurations.Add(video);
+            annotation.Settings.MediaActivation.Configuration = video;
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(Save(document, false)));
+            PdfRichMediaAnnotation loaded = (PdfRichMediaAnnotation)saved.Pages[0].Annotations[0];
+            Assert.Equal(PdfRichMediaType.Video, loaded.Settings.MediaActivation.Configuration.MediaType);
+        }
+
+        /// <summary>
         /// A page number destination made in code is shifted the way an inserted file shifts one.
         /// </summary>
         [Fact]

@@ -40,6 +40,7 @@ namespace Mivoza.Pdf.Annotations
 		internal PdfRichMediaActivation(PdfCosDictionary activationDictionary)
 		{
 			_activationDictionary = activationDictionary;
+			_configuration = activationDictionary[PdfNames.Configuration] is PdfCosDictionary configuration ? new PdfRichMediaConfiguration(configuration, new PdfRichMediaAssetCollection()) : null;
 		}
 
 		internal PdfCosDictionary ActivationDictionary
