@@ -1247,7 +1247,13 @@ namespace Mivoza.Pdf
 
 			long saveOffset = m_document.SaveSerializer.NextObjectNumber;
 
-			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			// A single content stream is read as an array of one, and a missing one as an empty array.
+			PdfCosObject pageContents = contentStreamContainer[PdfNames.Contents];
+			PdfCosArray contents = pageContents as PdfCosArray ?? new PdfCosArray();
+			if (pageContents is PdfCosStream)
+			{
+				contents.Add(pageContents);
+			}
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
 			// ones, such as the layer and envelope streams, are left for the page save.
 			for (int i = 0; i < contents.Length; i++)

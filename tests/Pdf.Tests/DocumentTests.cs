@@ -238,6 +238,25 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A page whose content is one stream, loaded without page graphics, has its content
+        /// written ahead by SaveGraphics in a streamed save.
+        /// </summary>
+        [Fact]
+        public void StreamedSaveWritesGraphicsOfSingleStreamPage()
+        {
+            byte[] original = GhostscriptPdf(1);
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(original), new PdfDocumentFeatures());
+            Assert.IsNotType<PdfCosArray>(loaded.Pages[0].CosDictionary["/Contents"]);
+            MemoryStream output = new MemoryStream();
+            output.Write(original, 0, original.Length);
+            loaded.BeginSave(output);
+            loaded.Pages[0].SaveGraphics();
+            loaded.EndSave();
+
+            Assert.Equal("Page 1", GhostscriptText(output.ToArray()));
+        }
+
+        /// <summary>
         /// Named destinations are saved in ordinal name order, and a collection read with fast
         /// lookup no longer finds a destination once it is removed.
         /// </summary>
