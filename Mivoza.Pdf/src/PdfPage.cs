@@ -544,9 +544,13 @@ namespace Mivoza.Pdf
 			bool isNewStream = true;
 			if (this.ContentStreamContainer != null)
 			{
+				// A page loaded without its graphics may still hold a single stream or none; it is
+				// wrapped into an array by AddGraphics, as the constructors and a graphics load leave it.
+				if (!(this.ContentStreamContainer[PdfNames.Contents] is PdfCosArray))
+				{
+					AddGraphics(0);
+				}
 				PdfCosArray contents = this.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
-				// This assumes /Contents is already an array, as the constructors and AddGraphics
-				// leave it.
 				for (int i = 0; i < contents.Length; i++)
 				{
 					PdfCosStream contentStream = contents[i] as PdfCosStream;

@@ -47,6 +47,28 @@ namespace Pdf.Tests
             Assert.Equal("USD", values["Currency"]);
         }
 
+        /// <summary>
+        /// A form loaded without page graphics, whose page content is one stream, is flattened:
+        /// the fields leave the saved file and the note stays.
+        /// </summary>
+        [Fact]
+        public void FlattensFieldsOfPageLoadedWithoutGraphics()
+        {
+            byte[] original = FormPdf();
+            PdfDocumentFeatures features = new PdfDocumentFeatures();
+            features.EnablePageAnnotations = true;
+            features.EnableDocumentFormFields = true;
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(original), features);
+            document.Form.FlattenFields();
+            MemoryStream output = new MemoryStream();
+            output.Write(original, 0, original.Length);
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Please check", Assert.Single(saved.Pages[0].Annotations).Contents);
+            Assert.Empty(saved.Form.Fields);
+        }
+
         [Fact]
         public void ListsAnnotationsAndFieldsOfPage()
         {
