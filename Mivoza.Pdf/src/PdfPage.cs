@@ -544,9 +544,13 @@ namespace Mivoza.Pdf
 			bool isNewStream = true;
 			if (this.ContentStreamContainer != null)
 			{
+				// A page loaded without its graphics may still hold a single stream or none; it is
+				// wrapped into an array by AddGraphics, as the constructors and a graphics load leave it.
+				if (!(this.ContentStreamContainer[PdfNames.Contents] is PdfCosArray))
+				{
+					AddGraphics(0);
+				}
 				PdfCosArray contents = this.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
-				// This assumes /Contents is already an array, as the constructors and AddGraphics
-				// leave it.
 				for (int i = 0; i < contents.Length; i++)
 				{
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
@@ -1247,7 +1251,13 @@ namespace Mivoza.Pdf
 
 			long saveOffset = m_document.SaveSerializer.NextObjectNumber;
 
-			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			// A single content stream is read as an array of one, and a missing one as an empty array.
+			PdfCosObject pageContents = contentStreamContainer[PdfNames.Contents];
+			PdfCosArray contents = pageContents as PdfCosArray ?? new PdfCosArray();
+			if (pageContents is PdfCosStream)
+			{
+				contents.Add(pageContents);
+			}
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
 			// ones, such as the layer and envelope streams, are left for the page save.
 			for (int i = 0; i < contents.Length; i++)

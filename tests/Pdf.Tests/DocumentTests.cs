@@ -238,6 +238,25 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A page whose content is one stream, loaded without page graphics, has its content
+        /// written ahead by SaveGraphics in a streamed save.
+        /// </summary>
+        [Fact]
+        public void StreamedSaveWritesGraphicsOfSingleStreamPage()
+        {
+            byte[] original = GhostscriptPdf(1);
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(original), new PdfDocumentFeatures());
+            Assert.IsNotType<PdfCosArray>(loaded.Pages[0].CosDictionary["/Contents"]);
+            MemoryStream output = new MemoryStream();
+            output.Write(original, 0, original.Length);
+            loaded.BeginSave(output);
+            loaded.Pages[0].SaveGraphics();
+            loaded.EndSave();
+
+            Assert.Equal("Page 1", GhostscriptText(output.ToArray()));
+        }
+
+        /// <summary>
         /// Named destinations are saved in ordinal name order, and a collection read with fast
         /// lookup no longer finds a destination once it is removed.
         /// </summary>
@@ -421,6 +440,24 @@ namespace Pdf.Tests
             PdfRichMediaConfiguration configuration = ((PdfRichMediaAnnotation)saved.Pages[0].Annotations[0]).RichMediaContent.Configurations.Single();
             Assert.Equal(PdfRichMediaType.Video, configuration.MediaType);
             Assert.Equal(PdfRichMediaType.Sound, configuration.Instances.Single().MediaType);
+        }
+
+        /// <summary>
+        /// A saved rich media activation that names a configuration reads it back when loaded.
+        /// </summary>
+        [Fact]
+        public void LoadedRichMediaActivationReadsItsConfiguration()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRichMediaAnnotation annotation = new PdfRichMediaAnnotation();
+            document.Pages.Add().Annotations.Add(annotation);
+            PdfRichMediaConfiguration video = new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.Video };
+            annotation.RichMediaContent.Configurations.Add(video);
+            annotation.Settings.MediaActivation.Configuration = video;
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(Save(document, false)));
+            PdfRichMediaAnnotation loaded = (PdfRichMediaAnnotation)saved.Pages[0].Annotations[0];
+            Assert.Equal(PdfRichMediaType.Video, loaded.Settings.MediaActivation.Configuration.MediaType);
         }
 
         /// <summary>
