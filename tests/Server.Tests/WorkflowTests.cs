@@ -409,6 +409,26 @@ namespace Server.Tests
             Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration where workflowmodel = @p0", model));
         }
 
+        /// <summary>A model imported again keeps its one registration by a group without a start role: the import does not fail on the registration already there.</summary>
+        [Fact]
+        public void ImportAgainKeepsARegistrationOfAGroupWithoutARole()
+        {
+            string name = "WF_" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            var customization = new dtoServerCustomization
+            {
+                ReferencedUsersList = new List<dtoObjectsBase> { new dtoObjectsBase { Objectid = 3, Objecttype = 2, Name = (string)_host.Scalar("select name from dwadmin.objects where objectid = 3") } },
+                WorkflowModel = new List<dtoServerCustomizationWorkflows> { new dtoServerCustomizationWorkflows { WorkflowModel = new dtoWorkflowmodel { Workflowmodelid = int.MaxValue, Name = name, Displayname = name, Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowTemplate = new WorkflowTemplate { TaskTemplates = new List<TaskTemplate> { Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null) } } } },
+                WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration> { new dtoWorkflowmodelregistration { Workflowmodel = int.MaxValue, Startbygroup = 3, Registrationtype = dvWorkflowRegistrationType.Start } }
+            };
+            using (var client = _host.Client())
+            {
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = _session, SystemReferenceId = 1, ServerCustomization = customization });
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = _session, SystemReferenceId = 1, ServerCustomization = customization });
+            }
+
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration r join dwadmin.workflowmodel m on m.workflowmodelid = r.workflowmodel where m.name = @p0 and r.startbygroup = 3", name));
+        }
+
         /// <summary>012: a second workflow is started on the same object.</summary>
         [Fact]
         public void StartWorkflowActionStartsASecondWorkflow()

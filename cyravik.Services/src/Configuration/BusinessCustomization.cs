@@ -1511,7 +1511,7 @@ namespace cyravik.Services.Configuration
         
                             // A registration is skipped when one with the same group, user, object
                             // type and role (case-insensitive) already exists on the target model.
-                            importModelRegsDto = importModelRegsDto.Where(rNew => !existingWfRegs.Exists(rOld => rOld.Startbygroup == rNew.Startbygroup && rOld.Startbyuser == rNew.Startbyuser && rOld.Objecttype == rNew.Objecttype && rOld.Startbyrole?.ToLower() == rNew.Startbyrole.ToLower())).ToList();
+                            importModelRegsDto = importModelRegsDto.Where(rNew => !existingWfRegs.Exists(rOld => rOld.Startbygroup == rNew.Startbygroup && rOld.Startbyuser == rNew.Startbyuser && rOld.Objecttype == rNew.Objecttype && rOld.Startbyrole?.ToLower() == rNew.Startbyrole?.ToLower())).ToList();
                             try
                             {
                                 Business.WorkflowConfiguration.SetWorkflowModelRegistrations(importModelRegsDto);
