@@ -156,6 +156,24 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>An imported type whose parent type is a source id the import does not list keeps its own parent types; the rest is written.</summary>
+        [Fact]
+        public void ImportSkipsAParentTypeIdItDoesNotList()
+        {
+            int typeId = TestTypes.Create(_host, "Unlisted parent type", "C");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = session, FilterByRegisteredSystemIds = new List<int> { 1 }, FilterByObjectTypeIds = new List<int> { typeId } }).ServerCustomization;
+                var type = customization.ObjecttypeList.Single(t => t.Objecttypeid == typeId);
+                type.Displayname = "Unlisted parent again";
+                type.Allowedparenttypes = int.MaxValue.ToString();
+
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
+                Assert.Equal("Unlisted parent again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
+            }
+        }
+
         /// <summary>A server setting is written and read back; the licensed user limit cannot be written.</summary>
         [Fact]
         public void ServerSettingIsWrittenAndRead()

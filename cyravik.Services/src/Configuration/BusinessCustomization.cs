@@ -869,7 +869,7 @@ namespace cyravik.Services.Configuration
 
                                         if (isInt == true && tmpSrcOtId > 0)
                                         {
-                                            processingOtName = request.ServerCustomization.ObjecttypeList.First(srcOts => srcOts.Objecttypeid == tmpSrcOtId)?.Name;
+                                            processingOtName = request.ServerCustomization.ObjecttypeList.FirstOrDefault(srcOts => srcOts.Objecttypeid == tmpSrcOtId)?.Name;
                                         }
 
                                         if (!string.IsNullOrEmpty(processingOtName)  && processingOtName != "0")
