@@ -8,6 +8,7 @@ using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Contract.Operations.UserManagement;
 using cyravik.Contract.Operations.Workflow;
 using cyravik.Contract.Operations.WorkflowConfiguration;
 using cyravik.Contract.WorkflowModel;
@@ -427,6 +428,24 @@ namespace Server.Tests
             }
 
             Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration r join dwadmin.workflowmodel m on m.workflowmodelid = r.workflowmodel where m.name = @p0 and r.startbygroup = 3", name));
+        }
+
+        /// <summary>An export of two registered systems lists a model's registration once.</summary>
+        [Fact]
+        public void ExportOfTwoSystemsListsARegistrationOnce()
+        {
+            int modelId = SaveModel(Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null));
+            using (var client = _host.Client())
+            {
+                // A second system, disabled as the licence allows one enabled system.
+                if (client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = _session }).SystemsList.Count < 2)
+                    client.Send<Admin_SetRegisteredSystemResponse>(new Admin_SetRegisteredSystem { SessionGuid = _session, RegisteredSystem = new dtoRegisteredsystems { Systemname = "Export second system", Systemstatus = 1, Defaultpassword = "Initial!Passw0rd", Defaultculture = "en", Objectlogdbaddress = System.IO.Path.Combine(_host.BaseFolder, "objectlog2") } });
+                var systems = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = _session }).SystemsList.Select(x => x.Systemreferenceid).ToList();
+                Assert.True(systems.Count > 1);
+
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = _session, FilterByRegisteredSystemIds = systems, FilterByWorkflowIds = new List<int> { modelId } }).ServerCustomization;
+                Assert.Single(customization.WorkflowModelRegistrations, r => r.Workflowmodel == modelId);
+            }
         }
 
         /// <summary>012: a second workflow is started on the same object.</summary>

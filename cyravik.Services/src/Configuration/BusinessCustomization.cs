@@ -558,6 +558,7 @@ namespace cyravik.Services.Configuration
 
                 #region Read Workflowmodel
 
+                dtoWorkflowmodelregistration.Clear();
                 dtoWorkflowmodels = GetWorkflow(systemReferenceList, request.FilterByWorkflowIds, dtoWorkflowmodelregistration);
                 // Only positive start ids refer to a user or group, so only those are collected
                 // for export.
