@@ -5,6 +5,7 @@ using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Contract.Operations.Stamp;
 using cyravik.Contract.Operations.UserManagement;
 using cyravik.Services.Branding;
 using cyravik.Services.Common;
@@ -171,6 +172,22 @@ namespace Server.Tests
 
                 client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
                 Assert.Equal("Unlisted parent again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
+            }
+        }
+
+        /// <summary>An export filtered by a stamp id lists that stamp alone.</summary>
+        [Fact]
+        public void ExportListsTheFilteredStampOnly()
+        {
+            string template = "{\"lines\":[{\"text\":\"Filed\",\"color\":\"red\",\"font\":\"Arial\",\"size\":12,\"style\":\"bold\"}]}";
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var stamp = client.Send<SetStampResponse>(new SetStamp { SessionGuid = session, StampToSave = new dtoStamps { Name = "Exported " + Guid.NewGuid().ToString("N"), Template = template, Isactive = 1 } }).ResultStamp;
+                client.Send<SetStampResponse>(new SetStamp { SessionGuid = session, StampToSave = new dtoStamps { Name = "Not exported " + Guid.NewGuid().ToString("N"), Template = template, Isactive = 1 } });
+
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = session, FilterByRegisteredSystemIds = new List<int> { 1 }, FilterStampIds = new List<int> { stamp.Stampid } }).ServerCustomization;
+                Assert.Equal(new[] { stamp.Stampid }, customization.ServerStamps.Select(s => s.Stampid).ToArray());
             }
         }
 

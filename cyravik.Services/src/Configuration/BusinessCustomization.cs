@@ -655,9 +655,9 @@ namespace cyravik.Services.Configuration
             #endregion
 
             #region Stamps
-            // This second query, filtered only by the selected system references, replaces the
-            // stamp list assigned just above.
-            dtoStamps = Business.Stamps.GetStamps(new GetStamps() { FilterBySystemReferenceIds = systemReferenceList});
+            // The stamps are read again with the same filters. A null stamp filter reads all stamps
+            // of the selected systems here, as the documentation export sends none.
+            dtoStamps = GetStamps(systemReferenceList, request.FilterStampIds ?? new List<int> { 0 });
             serverCustomization.ServerStamps = StaticObjects.AutoMapperInstance.Map<IList<Stamps>, IList<dtoStamps>>(dtoStamps);
             #endregion
 
