@@ -8,6 +8,7 @@ using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Contract.Operations.UserManagement;
 using cyravik.Contract.Operations.Workflow;
 using cyravik.Contract.Operations.WorkflowConfiguration;
 using cyravik.Contract.WorkflowModel;
@@ -407,6 +408,44 @@ namespace Server.Tests
             object model = _host.Scalar("select workflowmodelid from dwadmin.workflowmodel where name = @p0", name);
             Assert.NotNull(model);
             Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration where workflowmodel = @p0", model));
+        }
+
+        /// <summary>A model imported again keeps its one registration by a group without a start role: the import does not fail on the registration already there.</summary>
+        [Fact]
+        public void ImportAgainKeepsARegistrationOfAGroupWithoutARole()
+        {
+            string name = "WF_" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            var customization = new dtoServerCustomization
+            {
+                ReferencedUsersList = new List<dtoObjectsBase> { new dtoObjectsBase { Objectid = 3, Objecttype = 2, Name = (string)_host.Scalar("select name from dwadmin.objects where objectid = 3") } },
+                WorkflowModel = new List<dtoServerCustomizationWorkflows> { new dtoServerCustomizationWorkflows { WorkflowModel = new dtoWorkflowmodel { Workflowmodelid = int.MaxValue, Name = name, Displayname = name, Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowTemplate = new WorkflowTemplate { TaskTemplates = new List<TaskTemplate> { Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null) } } } },
+                WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration> { new dtoWorkflowmodelregistration { Workflowmodel = int.MaxValue, Startbygroup = 3, Registrationtype = dvWorkflowRegistrationType.Start } }
+            };
+            using (var client = _host.Client())
+            {
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = _session, SystemReferenceId = 1, ServerCustomization = customization });
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = _session, SystemReferenceId = 1, ServerCustomization = customization });
+            }
+
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowmodelregistration r join dwadmin.workflowmodel m on m.workflowmodelid = r.workflowmodel where m.name = @p0 and r.startbygroup = 3", name));
+        }
+
+        /// <summary>An export of two registered systems lists a model's registration once.</summary>
+        [Fact]
+        public void ExportOfTwoSystemsListsARegistrationOnce()
+        {
+            int modelId = SaveModel(Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null));
+            using (var client = _host.Client())
+            {
+                // A second system, disabled as the licence allows one enabled system.
+                if (client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = _session }).SystemsList.Count < 2)
+                    client.Send<Admin_SetRegisteredSystemResponse>(new Admin_SetRegisteredSystem { SessionGuid = _session, RegisteredSystem = new dtoRegisteredsystems { Systemname = "Export second system", Systemstatus = 1, Defaultpassword = "Initial!Passw0rd", Defaultculture = "en", Objectlogdbaddress = System.IO.Path.Combine(_host.BaseFolder, "objectlog2") } });
+                var systems = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = _session }).SystemsList.Select(x => x.Systemreferenceid).ToList();
+                Assert.True(systems.Count > 1);
+
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = _session, FilterByRegisteredSystemIds = systems, FilterByWorkflowIds = new List<int> { modelId } }).ServerCustomization;
+                Assert.Single(customization.WorkflowModelRegistrations, r => r.Workflowmodel == modelId);
+            }
         }
 
         /// <summary>012: a second workflow is started on the same object.</summary>

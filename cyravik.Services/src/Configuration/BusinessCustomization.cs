@@ -558,6 +558,7 @@ namespace cyravik.Services.Configuration
 
                 #region Read Workflowmodel
 
+                dtoWorkflowmodelregistration.Clear();
                 dtoWorkflowmodels = GetWorkflow(systemReferenceList, request.FilterByWorkflowIds, dtoWorkflowmodelregistration);
                 // Only positive start ids refer to a user or group, so only those are collected
                 // for export.
@@ -654,9 +655,9 @@ namespace cyravik.Services.Configuration
             #endregion
 
             #region Stamps
-            // This second query, filtered only by the selected system references, replaces the
-            // stamp list assigned just above.
-            dtoStamps = Business.Stamps.GetStamps(new GetStamps() { FilterBySystemReferenceIds = systemReferenceList});
+            // The stamps are read again with the same filters. A null stamp filter reads all stamps
+            // of the selected systems here, as the documentation export sends none.
+            dtoStamps = GetStamps(systemReferenceList, request.FilterStampIds ?? new List<int> { 0 });
             serverCustomization.ServerStamps = StaticObjects.AutoMapperInstance.Map<IList<Stamps>, IList<dtoStamps>>(dtoStamps);
             #endregion
 
@@ -869,7 +870,7 @@ namespace cyravik.Services.Configuration
 
                                         if (isInt == true && tmpSrcOtId > 0)
                                         {
-                                            processingOtName = request.ServerCustomization.ObjecttypeList.First(srcOts => srcOts.Objecttypeid == tmpSrcOtId)?.Name;
+                                            processingOtName = request.ServerCustomization.ObjecttypeList.FirstOrDefault(srcOts => srcOts.Objecttypeid == tmpSrcOtId)?.Name;
                                         }
 
                                         if (!string.IsNullOrEmpty(processingOtName)  && processingOtName != "0")
@@ -1511,7 +1512,7 @@ namespace cyravik.Services.Configuration
         
                             // A registration is skipped when one with the same group, user, object
                             // type and role (case-insensitive) already exists on the target model.
-                            importModelRegsDto = importModelRegsDto.Where(rNew => !existingWfRegs.Exists(rOld => rOld.Startbygroup == rNew.Startbygroup && rOld.Startbyuser == rNew.Startbyuser && rOld.Objecttype == rNew.Objecttype && rOld.Startbyrole?.ToLower() == rNew.Startbyrole.ToLower())).ToList();
+                            importModelRegsDto = importModelRegsDto.Where(rNew => !existingWfRegs.Exists(rOld => rOld.Startbygroup == rNew.Startbygroup && rOld.Startbyuser == rNew.Startbyuser && rOld.Objecttype == rNew.Objecttype && rOld.Startbyrole?.ToLower() == rNew.Startbyrole?.ToLower())).ToList();
                             try
                             {
                                 Business.WorkflowConfiguration.SetWorkflowModelRegistrations(importModelRegsDto);
