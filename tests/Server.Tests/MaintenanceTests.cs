@@ -78,6 +78,28 @@ namespace Server.Tests
             Assert.Null(_host.Scalar("select to_regclass('public.h10_after_backup')"));
         }
 
+        /// <summary>A backup with the files is written although one batch import has no file location: that import is skipped.</summary>
+        [Fact]
+        public void FileBackupSkipsABatchImportWithoutFileLocation()
+        {
+            string folder = Path.Combine(_host.BaseFolder, "filebackup");
+            object import = _host.Scalar("insert into dwadmin.batchimports (batchimportguid, systemreference, name, status) values (@p0, 1, 'h4 no location', 0) returning batchimportid", Guid.NewGuid());
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
+                    client.Send<StartBackupResponse>(new StartBackup { SessionGuid = session, BackupInstruction = new dvBackupInstruction { Name = "h4files", BackupFolder = folder, BackupStoreFolder = folder, TempFolder = Path.Combine(_host.BaseFolder, "filebackuptemp"), PartSize = 100, IncludeFilesytem = true } });
+                    WaitUntilReady(client, session);
+                }
+                Assert.True(File.Exists(Path.Combine(folder, "h4files.dvServerBackup")));
+            }
+            finally
+            {
+                _host.Scalar("delete from dwadmin.batchimports where batchimportid = @p0", import);
+            }
+        }
+
         /// <summary>
         /// The statistics of one registered system count its objects and its running workflows
         /// (read from the database before and after, as workflows may end meanwhile).

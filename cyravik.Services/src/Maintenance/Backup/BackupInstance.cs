@@ -705,10 +705,9 @@ namespace cyravik.Services.Maintenance.Backup
 
             foreach (var f in imports)
             {
-                // Unlike the document files, import files are not wrapped in a try block. A null
-                // Server, Path or Filename makes Path.Combine throw, and that aborts the whole
-                // backup through the outer catch.
-                if (File.Exists(Path.Combine(f.Server, f.Path, f.Filename)))
+                // Unlike the document files, import files are not wrapped in a try block. An import
+                // without server, path or file name is reported as missing and skipped, as for the versions.
+                if (!string.IsNullOrEmpty(f.Server) && !string.IsNullOrEmpty(f.Path) && !string.IsNullOrEmpty(f.Filename) && File.Exists(Path.Combine(f.Server, f.Path, f.Filename)))
                 {
                     zip.AddFile(Path.Combine(f.Server, f.Path, f.Filename), Path.Combine(importBasePath, f.Path));
                 }
@@ -718,7 +717,7 @@ namespace cyravik.Services.Maintenance.Backup
                                    GlobalInformationEventMessageType.WARN,
                                    GlobalInformationEventOperationType.BACKUP,
                                    string.Format("Datei {0} für Import {1} existiert nicht und wurde nicht gesichert.",
-                                                 Path.Combine(f.Server, f.Path, f.Filename),
+                                                 Path.Combine(f.Server ?? "", f.Path ?? "", f.Filename ?? ""),
                                                  f.Batchimportid));
                 }
             }
