@@ -578,14 +578,13 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
                 if (registryResponse?.ResultList?.Count > 0)
                 {
                     dtoWorkflowmodel wfModel = registryResponse.ResultList.FirstOrDefault();
-                    // Only the first 100 running workflows of the model with open tasks are
-                    // fetched. They are filtered to the task template in memory, so matching
-                    // workflows beyond that page are handled only in later passes.
+                    // The running workflows of the model with open tasks are fetched a page of
+                    // 100 at a time and filtered to the task template in memory.
                     GetWorkflows request = new GetWorkflows() { 
                           FilterByWorkflowModelId = new List<int> { wfModel.Workflowmodelid } // filter only by workflow model
                         , OnlyRunningWorkflows = true                           // running workflow only
                         , OnlyOpenTasks = true                                  // with current open tasks
-                        , PageSize = 100                                        // max results
+                        , PageSize = 100                                        // results per page
                     };
                     GetWorkflowsResponse response = (GetWorkflowsResponse)this.CloudServiceGatewayPluginHost.RunApiMethod<GetWorkflowsResponse>(request, _systemreference);                    
                     if (response?.ResultList?.Count>0)
@@ -593,6 +592,12 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
                         // The comparison is exact and case-sensitive against the configured task
                         // template name.
                         lWorkflows = response.ResultList.Where(x => x.Currenttasktemplate == wftt).ToList();
+                        // the further pages; a workflow that moved to another page meanwhile is taken once
+                        for (request.PageNumber = 1; request.PageNumber < response.TotalPageCount; request.PageNumber++)
+                        {
+                            GetWorkflowsResponse page = (GetWorkflowsResponse)this.CloudServiceGatewayPluginHost.RunApiMethod<GetWorkflowsResponse>(request, _systemreference);
+                            lWorkflows = lWorkflows.Concat(page.ResultList.Where(x => x.Currenttasktemplate == wftt && !lWorkflows.Any(w => w.Workflowid == x.Workflowid))).ToList();
+                        }
                         LogDebug($"Running workflows with model and specific task. Workflows: {lWorkflows?.Count}, WorkflowTaskTemplate: {wftt}");
                     }                        
                     else
