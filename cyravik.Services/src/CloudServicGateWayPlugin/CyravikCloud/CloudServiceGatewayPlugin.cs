@@ -57,6 +57,9 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
         private List<string> _keys = new List<string>();
         private DateTime? _tokenCreatedTime = null;
         private string _currentServiceToken = null;
+        // Results whose auto task could not be completed, by auto task id. The service does not
+        // deliver a collected result again, so they are completed on the following passes.
+        private Dictionary<int, List<dvObjectProperty>> _uncompletedAutoTasks = new Dictionary<int, List<dvObjectProperty>>();
 
         
         #endregion privates
@@ -2669,6 +2672,18 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
         {
             LogDebug($"Collecting batches...");
             bool pendingBatchesDetected = false;
+            foreach (var autoTask in _uncompletedAutoTasks.ToList())
+            {
+                try
+                {
+                    this.CompleteAutoTask(autoTask.Key, autoTask.Value);
+                    _uncompletedAutoTasks.Remove(autoTask.Key);
+                }
+                catch (Exception ex)
+                {
+                    LogError($"Could not complete auto task with id {autoTask.Key}. Details:{ex}");
+                }
+            }
             using (JsonServiceClient cloudServicesClient = new JsonServiceClient(this.CloudServicesUrl))
             {
                 GetCollectableBatchesResponse getCollectableBatchesResponse=null;
@@ -2746,14 +2761,15 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
 
                                         try
                                         {
-                                            // A task that fails to complete is logged only.
                                             // Because results are requested with
                                             // IncludeAlreadyCollectedResults false, they may not
-                                            // be delivered again.
+                                            // be delivered again: a task that fails to complete
+                                            // is kept and completed on the next pass.
                                             this.CompleteAutoTask(docAutoTaskId, taskProperties);
                                         }
                                         catch (Exception ex)
                                         {
+                                            _uncompletedAutoTasks[docAutoTaskId] = taskProperties;
                                             LogError($"Could not complete auto task with id {docAutoTaskId}. Details:{ex}");
                                         }
                                     }
@@ -3123,8 +3139,8 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
         public CollectBatchResponse CollectBatch(JsonServiceClient cloudServicesClient, string batchId)
         {
             var bearerToken = this.ServiceToken;
-            // Results already collected are excluded, so each result is delivered once and handled
-            // in a single pass.
+            // Results already collected are excluded, so each result is delivered once. One whose
+            // auto task fails to complete is kept by CollectBatches for the next pass.
             CollectBatch request = new CollectBatch { BatchId = batchId, BearerToken = bearerToken, IncludeAlreadyCollectedResults = false };
             CollectBatchResponse res = cloudServicesClient.Send<CollectBatchResponse>(request);
             return res;
