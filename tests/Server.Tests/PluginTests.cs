@@ -111,7 +111,7 @@ namespace Server.Tests
             var plugin = new CyravikSignCloudServiceGatewayPlugin();
             plugin.CloudServiceGatewayPluginHost = (ICloudServiceGatewayPluginHost)Activator.CreateInstance(typeof(CyravikSignCloudServiceGatewayPlugin).Assembly.GetType("cyravik.Services.Plugins.LookupPlugin.CloudServiceGatewayPluginHost"),
                 new Cloudservicegatewaypluginconfiguration { Systemreference = 1, Cloudservicegatewaypluginname = "cyravik Sign Services", Cloudservicegatewaypluginclass = "CyravikSignCloudServiceGatewayPlugin" });
-            // What Init takes from this host; Init itself stops here at the plug-in's resources, which this build lacks.
+            // What Init sets first from this host; Init then stops at the plug-in's resources, which this build lacks.
             typeof(CyravikSignCloudServiceGatewayPlugin).GetField("_systemreference", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(plugin, 1);
             try
             {
