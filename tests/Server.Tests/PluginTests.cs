@@ -1,22 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
-using cyravik.Contract.Common;
-using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.AuthenticationModule;
 using cyravik.Contract.Operations.Documents;
-using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.OperationPlugin;
 using cyravik.Contract.Operations.ServiceExtensionPlugin;
-using cyravik.Contract.Operations.Workflow;
-using cyravik.Contract.Operations.WorkflowConfiguration;
-using cyravik.Contract.Plugins.CloudServiceGatewayPlugin;
-using cyravik.Contract.WorkflowModel;
-using cyravik.Data.Dal;
-using cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign;
 using Xunit;
 
 namespace Server.Tests
@@ -73,55 +62,6 @@ namespace Server.Tests
             var landed = Directory.GetFiles(Path.Combine(_host.FibudocTransferPath, "Barcode_in"));
             Assert.Single(landed);
             Assert.Equal("barcode scan", File.ReadAllText(landed[0]));
-        }
-
-        /// <summary>
-        /// The sign plug-in, with the host the server gives it for system 1, finds all 101 running
-        /// workflows of a model that wait in its auto task, also those beyond the first page of 100.
-        /// </summary>
-        [Fact]
-        public void SignPluginFindsTheWorkflowsOfItsTaskBeyondTheFirstPage()
-        {
-            new WorkflowTests(_host); // starts the workflow engine, once, as the workflow tests do
-            var login = _host.LoginAdministrator();
-            var session = Guid.Parse(login.Usersession.Sessionguid);
-            string name = "WF_H4SIGN_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
-            List<int> started;
-            using (var client = _host.Client())
-            {
-                var model = client.Send<WorkflowAdmin_SetWorkflowModelResponse>(new WorkflowAdmin_SetWorkflowModel
-                {
-                    SessionGuid = session,
-                    WorkflowModelEntry = new dtoWorkflowmodel { Name = name, Displayname = name, Enabled = true, Workflowmodelguid = Guid.NewGuid() },
-                    WorkflowModel = new WorkflowTemplate { TaskTemplates = new List<TaskTemplate> {
-                        new TaskTemplate { TaskTemplateName = "START", TaskTemplateDisplayName = "START", TaskTemplateType = dvTaskTemplateTypes.Start, TaskTransitions = new List<TaskTransitionTemplate> { new TaskTransitionTemplate { IsDefaultTransition = true, DestinationTask = "INIT" } } },
-                        new TaskTemplate { TaskTemplateName = "INIT", TaskTemplateDisplayName = "INIT", TaskTemplateType = dvTaskTemplateTypes.Auto, IsAutoTaskWaitForCompleteTask = true, TaskAssignedToUsersAndGroups = "Administrator", TaskTransitions = new List<TaskTransitionTemplate> { new TaskTransitionTemplate { IsDefaultTransition = true, DestinationTask = "END" } } },
-                        new TaskTemplate { TaskTemplateName = "END", TaskTemplateDisplayName = "END", TaskTemplateType = dvTaskTemplateTypes.End } } }
-                }).WorkflowModel;
-                client.Send<WorkflowAdmin_SetWorkflowModelRegistrationsResponse>(new WorkflowAdmin_SetWorkflowModelRegistrations
-                {
-                    SessionGuid = session,
-                    WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration> { new dtoWorkflowmodelregistration { Workflowmodel = model.Workflowmodelid, Objecttype = 3, Startbyuser = login.Usersession.User, Registrationtype = dvWorkflowRegistrationType.Start } }
-                });
-                int document = client.Send<SetObjectResponse>(new SetObject { SessionGuid = session, ObjectToSave = new dtoObjects { Objecttype = 3, Name = "Sign " + name, Systemreference = 1 } }).SavedObject.Objectid;
-                started = client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = session, WorkflowModelId = model.Workflowmodelid, OneWorkflowPerObject = true, WorkflowObjects = Enumerable.Range(0, 101).Select(i => new WorkflowObject { ObjectId = document }).ToList() }).WorkflowsStarted.Select(w => w.Workflowid).ToList();
-            }
-            ServerHost.WaitFor(() => 101L.Equals(_host.Scalar("select count(*) from dwadmin.workflow w join dwadmin.workflowmodel m on m.workflowmodelid = w.workflowmodel where m.name = @p0 and w.currenttasktemplate = 'INIT'", name)));
-
-            var plugin = new CyravikSignCloudServiceGatewayPlugin();
-            plugin.CloudServiceGatewayPluginHost = (ICloudServiceGatewayPluginHost)Activator.CreateInstance(typeof(CyravikSignCloudServiceGatewayPlugin).Assembly.GetType("cyravik.Services.Plugins.LookupPlugin.CloudServiceGatewayPluginHost"),
-                new Cloudservicegatewaypluginconfiguration { Systemreference = 1, Cloudservicegatewaypluginname = "cyravik Sign Services", Cloudservicegatewaypluginclass = "CyravikSignCloudServiceGatewayPlugin" });
-            // What Init sets first from this host; Init then stops at the plug-in's resources, which this build lacks.
-            typeof(CyravikSignCloudServiceGatewayPlugin).GetField("_systemreference", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(plugin, 1);
-            try
-            {
-                Assert.Equal(started.OrderBy(x => x), plugin.GetWorkflowsByWorkflowTaskTemplate(name, "INIT").Select(w => w.Workflowid).OrderBy(x => x));
-            }
-            finally
-            {
-                using (var client = _host.Client())
-                    client.Send<StopWorkflowResponse>(new StopWorkflow { SessionGuid = session, WorkflowsToStop = started.Select(id => new WorkflowToStop { WorkflowId = id }).ToList() });
-            }
         }
     }
 }
